@@ -13,7 +13,7 @@ namespace Elnerex.UsageLog.Common.Utilities
         /// Helper method to compress a file on disk to gzip format.
         /// </summary>
         /// <param name="fullFileName">Full file to compress.</param>
-        /// <param name="overwrite">True to require a new output file, false to open or create it.</param>
+        /// <param name="overwrite">True to require a new output file, false to create or replace it.</param>
         /// <param name="errMessage">Error message in case of failure.</param>
         /// <returns>Returns true if compression was successful, false otherwise.</returns>
         public static bool CompressFile(ref string fullFileName, bool overwrite, string errMessage)
@@ -43,9 +43,8 @@ namespace Elnerex.UsageLog.Common.Utilities
                 }
                 else
                 {
-                    // OpenOrCreate does not truncate, so a longer old file keeps its tail bytes
-                    // after the new data.
-                    f = new FileStream(fullFileName, FileMode.OpenOrCreate);
+                    // Create truncates an existing file, so no tail of a longer old one is left.
+                    f = new FileStream(fullFileName, FileMode.Create);
                 }
                 // Compress the data and output it to FileStream f
                 GZipStream gzip = new GZipStream(f, CompressionMode.Compress);
