@@ -65,14 +65,14 @@ namespace Elnerex.Web.Utilities
         {                                            
             EmjHTTPResponseCode responseCode = EmjHTTPResponseCode.NotFound;
            
-            // Only a null method becomes POST. The constructor leaves an empty string, so this
-            // applies only after SetMethod(null). The content type below follows the same rule.
-            if(_method == null)
+            // A method left unset (empty, as the constructor leaves it) or null becomes POST. The
+            // content type below follows the same rule.
+            if(string.IsNullOrEmpty(_method))
             {
                 _method = "POST";
             }
             
-            if( _contentType == null )
+            if( string.IsNullOrEmpty(_contentType) )
             {
                 _contentType = "application/x-www-form-urlencoded";
             }

@@ -50,8 +50,7 @@ namespace Elnerex.Web.Utilities
 
         /// <summary>
         /// Lives for the whole instance. CredentialCache.Add throws ArgumentException on a second
-        /// entry with the same URL and Basic, so each instance can register a given publish URL
-        /// only once.
+        /// entry with the same URL and Basic, so each publish removes the URL's earlier entry first.
         /// </summary>
         CredentialCache _credentials = new CredentialCache();
         private const string MethodGet = "GET";
@@ -294,9 +293,9 @@ namespace Elnerex.Web.Utilities
 
                 _baseURI = Url;
                 _netCredential = new System.Net.NetworkCredential(userID, password);
-                // Credentials are added before the request is built. A repeat with the same URL on
-                // this instance throws here, and the general catch below returns before anything
-                // is sent.
+                // Credentials are added before the request is built, replacing those of an earlier
+                // publish to the same URL on this instance.
+                _credentials.Remove(new System.Uri(_baseURI), AuthTypeBasic);
                 _credentials.Add(new System.Uri(_baseURI), AuthTypeBasic, _netCredential);
                 _allowCopy = allowCopy;
 
@@ -395,8 +394,7 @@ namespace Elnerex.Web.Utilities
 
         /// <summary>
         /// Same flow as PublishDenaliDocument, but sends the given XML as the body. Only
-        /// WebException is caught here, so other failures reach the caller, such as a non-XML reply
-        /// or a repeated credential entry.
+        /// WebException is caught here, so other failures reach the caller, such as a non-XML reply.
         /// </summary>
         public PublishResponse PublishDocument(string fileName, string xml, string Url, string userID, string password, bool allowCopy, string proxyUserName, string proxyPassword, bool proxySpecified)
         {
@@ -416,6 +414,7 @@ namespace Elnerex.Web.Utilities
                 _documenXML = xml;
                 _baseURI = Url;
                 _netCredential = new System.Net.NetworkCredential(userID, password);
+                _credentials.Remove(new System.Uri(_baseURI), AuthTypeBasic);
                 _credentials.Add(new System.Uri(_baseURI), AuthTypeBasic, _netCredential);
                 _allowCopy = allowCopy;
 
