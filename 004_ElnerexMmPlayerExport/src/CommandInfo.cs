@@ -429,9 +429,10 @@ namespace Elnerex.MmPlayerExport {
                 Execute(_application.ActiveDocument,
                         filePath,
                         out isSucceededvar, false);
-                // The e-mail is created even if the export failed, as long as Execute did not
-                // throw.
-                Mailer.CreateEmail(filePath);
+                // The e-mail is created only when the export succeeded, so a missing or older
+                // file of the same name is never attached.
+                if (isSucceededvar)
+                    Mailer.CreateEmail(filePath);
             }
             ComUtilities.Release(sendFormatDialog);
             sendFormatDialog = null;

@@ -1,7 +1,8 @@
 // Stand-in for the Elnerex web services that the web utilities call: the configuration document,
-// sign-in, publishing, sign-out, web conferences and e-mail notifications. It listens on the
-// loopback address and port it is given, accepts the one user name and password it is given,
-// keeps what it is sent in memory, and prints each request it answers.
+// sign-in, publishing, sign-out, web conferences and e-mail notifications (and, in
+// Transformation.cs, the transformation service that the Player export add-in calls). It listens
+// on the loopback address and port it is given, accepts the one user name and password it is
+// given, keeps what it is sent in memory, and prints each request it answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,7 @@ namespace ElnerexServices
     /// <summary>
     /// The services on one HttpListener, answering one request at a time.
     /// </summary>
-    public class Services : IDisposable
+    public partial class Services : IDisposable
     {
         #region Members
 
@@ -57,6 +58,7 @@ namespace ElnerexServices
             _listener.Prefixes.Add(BaseUrl);
             _user = user;
             _password = password;
+            LoadClientRestrictions();
         }
 
         public string BaseUrl { get; private set; }
@@ -141,6 +143,8 @@ namespace ElnerexServices
                     return Reply(context, 200, new XElement("SignedOut", session != null && Sessions.Remove(session)));
                 case "POST /conference/init":
                     return Reply(context, 200, Conference(Form(body), root, request.Headers["Accept-Language"]));
+                case "POST /transformation":
+                    return Transform(context, body);
                 case "POST /notify":
                     Notifications.Add(body);
                     return Reply(context, 200, new XElement("Notified"));
@@ -156,7 +160,7 @@ namespace ElnerexServices
         private static XElement Configuration(string root)
         {
             return new XElement("configuration",
-                new XElement("transformation_services", new XAttribute("key", "Alg1"), root + "/transformation"),
+                new XElement("transformation_services", new XAttribute("key", TransformationKey), root + "/transformation"),
                 new XElement("published_maps", root + "/publish/list"),
                 new XElement("manage_accounts", root + "/accounts/manage"),
                 new XElement("invite_users", root + "/accounts/invite"),
