@@ -39,6 +39,8 @@ namespace Elnerex.Tests
             _services.Start();
             SetService(_services.BaseUrl + "transformation;Alg1");
             Directory.CreateDirectory(_folder);
+            // Windows always has the local application data folder, where Send exports.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
             File.WriteAllText(Path.Combine(_folder, _name + ".xmmap"), Map);
             _document = _application.OpenDocument(Path.Combine(_folder, _name + ".xmmap"));
             _addIn.OnConnection(_application);

@@ -247,10 +247,17 @@ namespace Elnerex.Tests
             foreach (string process in Directory.GetDirectories("/proc"))
             {
                 int id;
-                if (int.TryParse(Path.GetFileName(process), out id) && File.ReadAllText(Path.Combine(process, "cmdline")).Contains(program))
+                try
                 {
-                    Process.GetProcessById(id).Kill();
-                    found = true;
+                    if (int.TryParse(Path.GetFileName(process), out id) && File.ReadAllText(Path.Combine(process, "cmdline")).Contains(program))
+                    {
+                        Process.GetProcessById(id).Kill();
+                        found = true;
+                    }
+                }
+                catch (Exception)
+                {
+                    // The process ended while it was looked at.
                 }
             }
             return found;
