@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -13,19 +12,17 @@ namespace PlayerExportExample
     /// <summary>
     /// Does MindManager's part for the Player export add-in: takes the transformation service
     /// from the services' configuration, opens the map, connects the add-in, raises what the
-    /// command line names and disconnects. A thread of its own answers the add-in's dialogs as a
-    /// user would.
+    /// command line names and disconnects. Like MindManager, it runs no command that the add-in
+    /// reports disabled. A thread of its own answers the add-in's dialogs as a user would.
     /// </summary>
     public static class Program
     {
-        private static string _sendFormat = "pdf";
-
         [STAThread]
         public static int Main(string[] args)
         {
             if (args.Length < 3)
             {
-                Console.Error.WriteLine("usage: PlayerExportExample <services address> <map file> pdf | swf | send pdf|swf | export <file>");
+                Console.Error.WriteLine("usage: PlayerExportExample <services address> <map file> pdf | swf | send | export <file>");
                 return 2;
             }
 
@@ -44,35 +41,21 @@ namespace PlayerExportExample
             user.IsBackground = true;
             user.Start();
 
-            try
+            switch (args[2])
             {
-                switch (args[2])
-                {
-                    case "pdf":
-                        Click(application, "PlayerExportAppMenu2Command");
-                        break;
-                    case "swf":
-                        Click(application, "PlayerExportAppMenu3Command");
-                        break;
-                    case "send":
-                        _sendFormat = args.Length > 3 ? args[3] : "pdf";
-                        Click(application, "PlayerExportAppMenuCommand");
-                        break;
-                    case "export":
-                        ExportFilter filter = application.ExportFilters.Cast<ExportFilter>().First(f => f.Extensions == "pdf");
-                        Console.WriteLine("Export through \"{0}\" to {1}: succeeded {2}", filter.Description, args[3], filter.RaiseExport(document, args[3]));
-                        break;
-                }
-            }
-            catch (Win32Exception e)
-            {
-                // Opening a document goes through the desktop's file handler, which this machine may lack.
-                Console.WriteLine("The add-in could not open what it wrote: {0}", e.Message);
-            }
-            if (application.LastFileDialog != null)
-            {
-                Console.WriteLine("The export dialog offered {0} and took {1}", string.Join(", ",
-                    Enumerable.Range(1, application.LastFileDialog.Filters.Count).Select(i => application.LastFileDialog.Filters[i].Description)), application.LastFileDialog.Item);
+                case "pdf":
+                    Click(application, "PlayerExportAppMenu2Command");
+                    break;
+                case "swf":
+                    Click(application, "PlayerExportAppMenu3Command");
+                    break;
+                case "send":
+                    Click(application, "PlayerExportAppMenuCommand");
+                    break;
+                case "export":
+                    ExportFilter filter = application.ExportFilters.Cast<ExportFilter>().First(f => f.Extensions == "pdf");
+                    Console.WriteLine("Export through \"{0}\" to {1}: succeeded {2}", filter.Description, args[3], filter.RaiseExport(document, args[3]));
+                    break;
             }
             addIn.OnDisconnection();
             return 0;
@@ -82,12 +65,15 @@ namespace PlayerExportExample
         {
             Command command = application.Commands.Cast<Command>().First(c => c.RegisteredName == commandName);
             Console.WriteLine("Clicking \"{0}\"", command.Caption);
-            command.RaiseClick();
+            if (!command.RaiseClick())
+            {
+                Console.WriteLine("MindManager finds \"{0}\" disabled (the trial has expired): nothing is exported", command.Caption);
+            }
         }
 
         /// <summary>
-        /// The user's part: picks the format to send and confirms, closes the finished dialog and
-        /// message boxes, and leaves the progress dialog to the add-in.
+        /// The user's part: closes the finished dialog and message boxes, and leaves the progress
+        /// dialog to the add-in.
         /// </summary>
         private static void AnswerDialogs()
         {
@@ -103,10 +89,6 @@ namespace PlayerExportExample
                     form.BeginInvoke((MethodInvoker)delegate
                     {
                         Console.WriteLine("Dialog \"{0}\" answered", form.Text);
-                        foreach (RadioButton format in form.Controls.OfType<RadioButton>())
-                        {
-                            format.Checked = format.Text.Replace("&", "").StartsWith(_sendFormat, StringComparison.OrdinalIgnoreCase);
-                        }
                         Button ok = form.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK);
                         if (ok != null)
                         {

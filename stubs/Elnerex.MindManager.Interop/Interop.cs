@@ -1,8 +1,9 @@
 // Stand-in for Elnerex.MindManager.Interop, the interop of MindManager: the host program that
 // loads the Player export add-in. It is not MindManager: it has only what the add-in calls, opens
 // a document from a map's XML file, shows no window, and gives the host's code (an example or a
-// test) a way to raise the events that MindManager raises. Its trial check answers expired; only a
-// test's own call sets it otherwise.
+// test) a way to raise the events that MindManager raises. Like MindManager, it runs no disabled
+// command: a click asks the command's state first. Its trial check answers expired; only a test's
+// own call sets it otherwise.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -214,14 +215,20 @@ namespace Elnerex.MindManager.Interop
         public event UpdateStateEventHandler UpdateState;
 
         /// <summary>
-        /// Raised by the host when the command is clicked.
+        /// Raised by the host when the command is clicked. As MindManager greys out a disabled
+        /// command, Click is raised only when UpdateState answers enabled; false when it is not.
         /// </summary>
-        public void RaiseClick()
+        public bool RaiseClick()
         {
+            if (!RaiseUpdateState())
+            {
+                return false;
+            }
             if (Click != null)
             {
                 Click();
             }
+            return true;
         }
 
         /// <summary>

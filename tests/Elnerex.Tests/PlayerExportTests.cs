@@ -103,6 +103,7 @@ namespace Elnerex.Tests
         [InlineData("PlayerExportAppMenu3Command", "swf", "FWS")]
         public void AnExportCommandWritesTheServicesFileAndOffersToOpenIt(string command, string extension, string signature)
         {
+            _application.SetTrialExpired(false);
             Command(command).RaiseClick();
 
             Elnerex.MindManager.Interop.FileDialog dialog = _application.LastFileDialog;
@@ -125,6 +126,7 @@ namespace Elnerex.Tests
         [Fact]
         public void SendAttachesTheFormatPickedToADraft()
         {
+            _application.SetTrialExpired(false);
             _sendFormat = "swf";
             string sent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), _name + ".swf");
             // Opening the draft needs the desktop's handler of .eml files.
@@ -139,6 +141,7 @@ namespace Elnerex.Tests
         [Fact]
         public void NothingIsSentWhenCancelledOrWhenTheExportFails()
         {
+            _application.SetTrialExpired(false);
             Command("PlayerExportAppMenuCommand").RaiseClick();
             Assert.Empty(_services.Requests);
 
@@ -154,6 +157,10 @@ namespace Elnerex.Tests
         {
             Command pdf = Command("PlayerExportAppMenu2Command");
             Assert.False(pdf.RaiseUpdateState());
+            // The host runs no disabled command, so a click in an expired trial exports nothing.
+            pdf.RaiseClick();
+            Assert.Empty(_services.Requests);
+            Assert.False(File.Exists(Path.Combine(_folder, _name + ".pdf")));
             _application.SetTrialExpired(false);
             Assert.True(pdf.RaiseUpdateState());
             Assert.True(Command("PlayerExportAppMenuCommand").RaiseUpdateState());
