@@ -37,15 +37,16 @@ namespace CommonExample
 
             string source = Path.GetFullPath(args[0]);
             string compressed = source;
-            if (!Compression.CompressFile(ref compressed, false, null))
+            string error = null;
+            if (!Compression.CompressFile(ref compressed, false, ref error))
             {
-                Console.Error.WriteLine("Could not compress {0}", source);
+                Console.Error.WriteLine("Could not compress {0}: {1}", source, error);
                 return 1;
             }
             string restored = source + ".restored";
-            if (!Compression.DecompressFile(compressed, restored, true, null))
+            if (!Compression.DecompressFile(compressed, restored, true, ref error))
             {
-                Console.Error.WriteLine("Could not decompress {0}", compressed);
+                Console.Error.WriteLine("Could not decompress {0}: {1}", compressed, error);
                 return 1;
             }
             Console.WriteLine("Compressed:            {0} ({1} bytes)", compressed, new FileInfo(compressed).Length);

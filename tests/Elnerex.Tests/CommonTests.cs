@@ -170,18 +170,19 @@ namespace Elnerex.Tests
         {
             string file = Path.Combine(_folder, "log.txt");
             string compressed = file;
+            string error = null;
             File.WriteAllText(file, Guid.NewGuid().ToString() + Guid.NewGuid());
-            Assert.True(Compression.CompressFile(ref compressed, false, null));
+            Assert.True(Compression.CompressFile(ref compressed, false, ref error));
             // The older, longer archive of the same name is replaced, not overwritten in part.
             File.WriteAllText(file, "<LogEntry>usage</LogEntry>");
             compressed = file;
 
-            Assert.True(Compression.CompressFile(ref compressed, false, null));
+            Assert.True(Compression.CompressFile(ref compressed, false, ref error));
             Assert.Equal(file + ".gzip", compressed);
-            Assert.True(Compression.DecompressFile(compressed, file + ".out", false, null));
+            Assert.True(Compression.DecompressFile(compressed, file + ".out", false, ref error));
             Assert.Equal("<LogEntry>usage</LogEntry>", File.ReadAllText(file + ".out"));
             string fresh = file + ".out";
-            Assert.True(Compression.CompressFile(ref fresh, true, null));
+            Assert.True(Compression.CompressFile(ref fresh, true, ref error));
             Assert.Equal(File.ReadAllBytes(fresh), File.ReadAllBytes(compressed));
         }
 
@@ -192,12 +193,13 @@ namespace Elnerex.Tests
             File.WriteAllText(file, "usage");
             File.WriteAllText(file + ".gzip", "older");
             string compressed = file;
+            string error = null;
 
             // overwrite demands a new file, so an existing archive makes it fail.
-            Assert.False(Compression.CompressFile(ref compressed, true, null));
+            Assert.False(Compression.CompressFile(ref compressed, true, ref error));
             string missing = Path.Combine(_folder, "missing.txt");
-            Assert.False(Compression.CompressFile(ref missing, false, null));
-            Assert.False(Compression.DecompressFile(file, file + ".out", false, null));
+            Assert.False(Compression.CompressFile(ref missing, false, ref error));
+            Assert.False(Compression.DecompressFile(file, file + ".out", false, ref error));
         }
 
         [Fact]

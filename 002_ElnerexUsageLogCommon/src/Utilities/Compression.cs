@@ -16,7 +16,7 @@ namespace Elnerex.UsageLog.Common.Utilities
         /// <param name="overwrite">True to require a new output file, false to create or replace it.</param>
         /// <param name="errMessage">Error message in case of failure.</param>
         /// <returns>Returns true if compression was successful, false otherwise.</returns>
-        public static bool CompressFile(ref string fullFileName, bool overwrite, string errMessage)
+        public static bool CompressFile(ref string fullFileName, bool overwrite, ref string errMessage)
         {
             try
             {
@@ -46,17 +46,18 @@ namespace Elnerex.UsageLog.Common.Utilities
                     // Create truncates an existing file, so no tail of a longer old one is left.
                     f = new FileStream(fullFileName, FileMode.Create);
                 }
-                // Compress the data and output it to FileStream f
-                GZipStream gzip = new GZipStream(f, CompressionMode.Compress);
-                gzip.Write(inputBytes, 0, inputBytes.Length);
-                gzip.Close();               
+                // Compress the data and output it to FileStream f; closing gzip closes f, also
+                // when the write fails.
+                using (GZipStream gzip = new GZipStream(f, CompressionMode.Compress))
+                {
+                    gzip.Write(inputBytes, 0, inputBytes.Length);
+                }
 
                 return true;
             }
            
             catch (Exception e)
             {
-                // errMessage is passed by value, so the caller never sees this message.
                 errMessage = e.Message;
                 return false;                
             }
@@ -70,26 +71,25 @@ namespace Elnerex.UsageLog.Common.Utilities
         /// <param name="overwrite">Not used.</param>
         /// <param name="errMessage">Error message in case of failure.</param>
         /// <returns>Returns true if decompression was successful, false otherwise.</returns>
-        public static bool DecompressFile(string inputFileName, string outputFileName, bool overwrite, string errMessage)
+        public static bool DecompressFile(string inputFileName, string outputFileName, bool overwrite, ref string errMessage)
         {
             try
             {
-                FileStream infile;
                 FileInfo fInfo = new FileInfo(inputFileName);
-                infile = new FileStream(fInfo.FullName, FileMode.Open);
-                // leaveOpen is true, so infile is closed on its own below.
-                GZipStream decompress = new GZipStream(infile, CompressionMode.Decompress, true);
-                FileStream outfile = new FileStream(outputFileName, FileMode.Create);
-                int b;
-                
-                // Copies one byte at a time, which is slow for large files.
-                while((b = decompress.ReadByte()) != -1)
+                // leaveOpen is true, so infile is closed by its own using, as is outfile, also
+                // when reading a corrupt input throws.
+                using (FileStream infile = new FileStream(fInfo.FullName, FileMode.Open))
+                using (GZipStream decompress = new GZipStream(infile, CompressionMode.Decompress, true))
+                using (FileStream outfile = new FileStream(outputFileName, FileMode.Create))
                 {
-                    outfile.WriteByte((byte)b);
+                    int b;
+                
+                    // Copies one byte at a time, which is slow for large files.
+                    while((b = decompress.ReadByte()) != -1)
+                    {
+                        outfile.WriteByte((byte)b);
+                    }
                 }
-                infile.Close();
-                outfile.Close();
-                decompress.Close();
                 return true;
             }
             catch (Exception e)
