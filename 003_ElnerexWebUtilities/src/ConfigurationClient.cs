@@ -125,7 +125,10 @@ namespace Elnerex.Web.Utilities
                     XmlTextReader xmlReader = new XmlTextReader(new StringReader(returnXml));
                     xmlReader.XmlResolver = null;
 
-                    while (xmlReader.Read())
+                    // Reading an element's content leaves the reader on the node after it, which may
+                    // be the next element, so the reader moves on only where nothing was read.
+                    xmlReader.Read();
+                    while (!xmlReader.EOF)
                     {
                         if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
                         {
@@ -182,8 +185,13 @@ namespace Elnerex.Web.Utilities
                                     _baseUrls.GlobalCatalogUrl = xmlReader.ReadElementContentAsString();
                                     break;
                                 default:
+                                    xmlReader.Read();
                                     break;
                             }
+                        }
+                        else
+                        {
+                            xmlReader.Read();
                         }
                     }
                 }

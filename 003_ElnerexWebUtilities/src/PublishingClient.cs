@@ -226,6 +226,10 @@ namespace Elnerex.Web.Utilities
                     response.MJSessionID = "";
                     response.StatusCode = EmjHTTPResponseCode.ExpectationFailed;
                 }
+                if (errorResponse != null)
+                {
+                    errorResponse.Close();
+                }
             }
             catch (Exception Ex)
             {
@@ -266,7 +270,8 @@ namespace Elnerex.Web.Utilities
 
         /// <summary>
         /// A missing URL, user or password returns PreconditionFailed without sending any request.
-        /// The result is OK only when the reply body holds an ID element.
+        /// The result is OK only when the reply body holds an ID element. A failure other than a web
+        /// error, such as a reply that is not XML, gives ExpectationFailed.
         /// </summary>
         public PublishResponse PublishDenaliDocument(string accountGUID, long accountUserID, string workspaceGUID, long workspaceSpaceID, string documentGUID, long documentSpaceID, string Url, string userID, string password, bool allowCopy, string proxyUserName, string proxyPassword, bool proxySpecified)
         {
@@ -331,11 +336,13 @@ namespace Elnerex.Web.Utilities
                 if (wresponse != null)
                 {
                     response.StatusCode = (EmjHTTPResponseCode)wresponse.StatusCode;
+                    wresponse.Close();
                 }
                 return response;
             }
             catch (Exception)
             {
+                response.StatusCode = EmjHTTPResponseCode.ExpectationFailed;
                 return response;
             }
             finally
@@ -445,6 +452,7 @@ namespace Elnerex.Web.Utilities
                 if (wresponse != null)
                 {
                     response.StatusCode = (EmjHTTPResponseCode)wresponse.StatusCode;
+                    wresponse.Close();
                 }
                 return response;
             }
@@ -481,10 +489,10 @@ namespace Elnerex.Web.Utilities
 
         private WebResponse PostDocument(string filename)
         {
-            // _baseURI itself is extended, e.g. "?Copy=true&filename=a.xml". The credentials were
-            // registered on the bare URL, which is still a prefix of this one. bool.ToString gives
-            // "True" or "False", hence the lowering.
-            _baseURI = _baseURI + "?Copy=" + _allowCopy.ToString().ToLower() + "&filename=" + filename;
+            // _baseURI itself is extended, e.g. "?Copy=true&filename=a.xml", the file name escaped.
+            // The credentials were registered on the bare URL, which is still a prefix of this one.
+            // bool.ToString gives "True" or "False", hence the lowering.
+            _baseURI = _baseURI + "?Copy=" + _allowCopy.ToString().ToLower() + "&filename=" + Uri.EscapeDataString(filename);
 
             HttpWebRequest request = GetWebRequest(_baseURI);
             CookieContainer cookieContainer = new CookieContainer();

@@ -113,7 +113,10 @@ namespace Elnerex.Web.Utilities
                     // fetched.
                     xmlReader.XmlResolver = null;
 
-                    while (xmlReader.Read())
+                    // Reading an element's content leaves the reader on the node after it, which may
+                    // be the next element, so the reader moves on only where nothing was read.
+                    xmlReader.Read();
+                    while (!xmlReader.EOF)
                     {
                         if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
                         {
@@ -163,8 +166,13 @@ namespace Elnerex.Web.Utilities
                                     response._error._redirect = xmlReader.ReadElementContentAsString();
                                     break;
                                 default:
+                                    xmlReader.Read();
                                     break;
                             }
+                        }
+                        else
+                        {
+                            xmlReader.Read();
                         }
                     }   
                 }
@@ -177,6 +185,7 @@ namespace Elnerex.Web.Utilities
                     if (webresponse != null)
                     {
                         response._returnCode = (EmjHTTPResponseCode)webresponse.StatusCode;
+                        webresponse.Close();
                     }
                     else
                     {

@@ -238,7 +238,7 @@ namespace ElnerexServices
 
         private static int Reply(HttpListenerContext context, int status, XElement content)
         {
-            return Reply(context, status, Encoding.UTF8.GetBytes(content.ToString()), "text/xml; charset=utf-8");
+            return Reply(context, status, Encoding.UTF8.GetBytes(content.ToString(SaveOptions.DisableFormatting)), "text/xml; charset=utf-8");
         }
 
         private static int Reply(HttpListenerContext context, int status, byte[] content, string contentType)

@@ -104,14 +104,14 @@ namespace Elnerex.Tests
         {
             PublishingClient client = new PublishingClient();
             PublishResponse first = client.PublishDocument("plan.xmmap", "<map>plan</map>", _urls.PublishingUrl, "alice", "secret", true, null, null, false);
-            PublishResponse second = client.PublishDocument("todo.xmmap", "<map>todo</map>", _urls.PublishingUrl, "alice", "secret", false, null, null, false);
+            PublishResponse second = client.PublishDocument("to do & more #2.xmmap", "<map>todo</map>", _urls.PublishingUrl, "alice", "secret", false, null, null, false);
 
             Assert.Equal(EmjHTTPResponseCode.OK, first.StatusCode);
             Assert.Equal(EmjHTTPResponseCode.OK, second.StatusCode);
             Assert.True(_services.Sessions.ContainsKey(first.MJSessionID));
             Assert.Equal("?Copy=true&filename=plan.xmmap", _services.Published[first.PublishedID].Key);
             Assert.Equal("<map>plan</map>", _services.Published[first.PublishedID].Value);
-            Assert.Equal("?Copy=false&filename=todo.xmmap", _services.Published[second.PublishedID].Key);
+            Assert.Equal("?Copy=false&filename=to%20do%20%26%20more%20%232.xmmap", _services.Published[second.PublishedID].Key);
         }
 
         [Fact]
