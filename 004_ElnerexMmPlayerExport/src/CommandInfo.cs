@@ -9,7 +9,7 @@ namespace Elnerex.MmPlayerExport {
         private const string SendAppMenuCommandName = "PlayerExportAppMenuCommand";
         private const string _playerExportSmallImageFilename = "PlayerExport.png";
         private const string _playerExportLargeImageFilename = "PlayerExportLarge.png";
-        private const string _playerExportSwfSmallImageFilename = "PlayerExportSwfLarge.png";
+        private const string _playerExportSwfSmallImageFilename = "PlayerExportSwf.png";
         private const string _playerExportSwfLargeImageFilename = "PlayerExportSwfLarge.png";
         private const string _sendSmallImageFileName = "PlayerSend.png";
         private const string _sendLargeImageFileName = "PlayerSendLarge.png";
@@ -99,13 +99,13 @@ namespace Elnerex.MmPlayerExport {
                     AddInUtilities.CREDUI_FLAGS flags = AddInUtilities.CREDUI_FLAGS.GENERIC_CREDENTIALS |
                         AddInUtilities.CREDUI_FLAGS.EXPECT_CONFIRMATION;
 
-                    System.Text.StringBuilder userNameSB = new System.Text.StringBuilder();
-                    System.Text.StringBuilder passwordSB = new System.Text.StringBuilder();
+                    System.Text.StringBuilder userNameSB = new System.Text.StringBuilder(AddInUtilities.CRED_MAX_USERNAME_LENGTH + 1);
+                    System.Text.StringBuilder passwordSB = new System.Text.StringBuilder(AddInUtilities.CREDUI_MAX_PASSWORD_LENGTH + 1);
 
                     Int32 save = 0;
                     bool fSave = false;
-                    // Buffer sizes are the maximum lengths plus one, to leave room for the
-                    // terminating null character.
+                    // Buffer sizes, and the builders' capacities, are the maximum lengths plus one,
+                    // to leave room for the terminating null character.
                     AddInUtilities.CredUIReturnCodes credUIStatus = AddInUtilities.CredUIPromptForCredentials(ref credui, serverSB, IntPtr.Zero, save, userNameSB, AddInUtilities.CRED_MAX_USERNAME_LENGTH + 1, passwordSB, AddInUtilities.CREDUI_MAX_PASSWORD_LENGTH + 1, ref fSave, flags);
 
                     if (credUIStatus == AddInUtilities.CredUIReturnCodes.ERROR_CANCELLED)
@@ -182,6 +182,7 @@ namespace Elnerex.MmPlayerExport {
             _document = document;
             _openOnComplete = openOnComplete;
             _filename = filename;
+            _exception = null;
             _fileName = System.IO.Path.GetFileName(filename);
             _progressDialog = new ShowProgressDialog(document.Name);
 
@@ -209,7 +210,7 @@ namespace Elnerex.MmPlayerExport {
                 // output folder is shown in Explorer with the file selected before the error is
                 // passed on.
                 if (_exception.GetType() == typeof(System.ComponentModel.Win32Exception)) {
-                    System.Diagnostics.Process.Start("explorer.exe", "\"" + _filename + "\"");
+                    System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + _filename + "\"");
                     throw _exception;
                 }
                 else {
