@@ -108,12 +108,13 @@ namespace Elnerex.UsageLog.Client
         public void Dispose()
         {
             // Dispose can be called more than once. The field is cleared, so a second call does
-            // nothing.
+            // nothing, and logging stops until Start runs again.
             if (_logger != null)
             {
                 _logger.Dispose();
             }
             _logger = null;
+            _isInitialized = false;
         }
 
         /// <summary>
@@ -269,7 +270,7 @@ namespace Elnerex.UsageLog.Client
         /// <param name="info">EventInfo class containing the information to log.</param>
         private void Log(EventInfo info)
         {
-            // Entries are dropped before Start, or when InitializeLogger failed.
+            // Entries are dropped before Start, after Dispose, or when InitializeLogger failed.
             if (!_isInitialized)
             {
                 return;
