@@ -49,7 +49,7 @@ namespace Elnerex.Web.Utilities
         private const string EmailNotification = "email_notification";
         private const string HyperlinkLauncher = "hyperlink_launcher";
         private const string SignOut = "sign_out";
-        private const string ShareRegisteration = "share_registration";
+        private const string ShareRegistration = "share_registration";
         private const string ForgotPassword = "forgot_password";
         private const string GlobalCatalogUrl = "provisioning";
 
@@ -63,7 +63,7 @@ namespace Elnerex.Web.Utilities
         private const string EmailNotificationUrlDefault = "https://ec2.vendor.example/ElCapitan/EmailNotificationHandler.ashx";
         private const string HyperlinkLauncherDefault = "http://vendor.example/openlink";
         private const string SignOutDefault = "https://catalyst.vendor.example/signout";
-        private const string ShareRegisterationDefault = "https://secure.vendor.example/accounts/register.aspx";
+        private const string ShareRegistrationDefault = "https://secure.vendor.example/accounts/register.aspx";
         private const string ForgotPasswordDefault = "https://secure.vendor.example/accounts/forgotpassword.aspx";
         private const string InviteUsersUrlDefault = "https://secure.vendor.example/mjc/inviteUser.aspx";
         private const string TransformationServicesKeyDefault = "Alg1";
@@ -93,17 +93,17 @@ namespace Elnerex.Web.Utilities
         /// missing from the document keep their previous values, the built-in ones on first use,
         /// while Succeeded still reports true.
         /// </summary>
-        public SmjBaseUrls GetBaseUrls(string sreverAddress)
+        public SmjBaseUrls GetBaseUrls(string serverAddress)
         {
             // Set before the fetch. Every fallback path below goes through SetDefaults, which
             // clears it again.
             _baseUrls.Succeeded = true;
-            if (sreverAddress != null && sreverAddress.Length != 0)
+            if (serverAddress != null && serverAddress.Length != 0)
             {
                 try
                 {
-                    Uri target = new Uri(sreverAddress);                    
-                    _webRequest = (HttpWebRequest)WebRequest.Create(sreverAddress);
+                    Uri target = new Uri(serverAddress);                    
+                    _webRequest = (HttpWebRequest)WebRequest.Create(serverAddress);
 
                     //proxy setting in c#.                            
                     WebProxy proxy = null;
@@ -172,7 +172,7 @@ namespace Elnerex.Web.Utilities
                                 case SignOut:
                                     _baseUrls.SignOutUrl = xmlReader.ReadElementContentAsString();
                                     break;
-                                case ShareRegisteration:
+                                case ShareRegistration:
                                     _baseUrls.ShareRegistrationUrl = xmlReader.ReadElementContentAsString();
                                     break;
                                 case ForgotPassword:
@@ -246,7 +246,7 @@ namespace Elnerex.Web.Utilities
             _baseUrls.EmailNotificationHandlerUrl = EmailNotificationUrlDefault;
             _baseUrls.HyperlinkLauncherUrl = HyperlinkLauncherDefault;
             _baseUrls.SignOutUrl = SignOutDefault;
-            _baseUrls.ShareRegistrationUrl = ShareRegisterationDefault;
+            _baseUrls.ShareRegistrationUrl = ShareRegistrationDefault;
             _baseUrls.ForgotPasswordUrl = ForgotPasswordDefault;
             _baseUrls.InviteUsersUrl = InviteUsersUrlDefault;
             _baseUrls.GlobalCatalogUrl = GlobalCatalogUrlDefault;

@@ -25,7 +25,7 @@ namespace Elnerex.Web.Utilities
      ComVisible(true)]
     public interface IConfigurationClient
     {
-        SmjBaseUrls GetBaseUrls(string sreverAddress);
+        SmjBaseUrls GetBaseUrls(string serverAddress);
         void Dispose();
     }
 

@@ -38,7 +38,7 @@ namespace Elnerex.Web.Utilities
         private long _documentSpaceID;        
         private long _workspaceSpaceID;
         private bool _allowCopy;
-        private string _documenXML;
+        private string _documentXML;
         private NetworkCredential _netCredential;
 
         private string _accountID = string.Empty;
@@ -418,7 +418,7 @@ namespace Elnerex.Web.Utilities
                     return response;
                 }
 
-                _documenXML = xml;
+                _documentXML = xml;
                 _baseURI = Url;
                 _netCredential = new System.Net.NetworkCredential(userID, password);
                 _credentials.Remove(new System.Uri(_baseURI), AuthTypeBasic);
@@ -502,7 +502,7 @@ namespace Elnerex.Web.Utilities
             request.ContentType = "text/raw";
             UTF8Encoding encoding = new UTF8Encoding();
             byte[] byteData;
-            byteData = encoding.GetBytes(_documenXML);
+            byteData = encoding.GetBytes(_documentXML);
             // Byte count of the UTF-8 body, not the string length, and it must be set before
             // GetRequestStream.
             request.ContentLength = byteData.Length;
@@ -545,10 +545,9 @@ namespace Elnerex.Web.Utilities
 
             string requestContent = strBuilder.ToString();
             byte[] contentBytes = System.Text.Encoding.UTF8.GetBytes(requestContent);
-            long contentLength = contentBytes.Length;
             // Length of the UTF-8 bytes, set before the stream is opened. Writing a different
             // number of bytes makes the request fail.
-            _webrequest.ContentLength = contentLength;
+            _webrequest.ContentLength = contentBytes.Length;
             // Stored in the field so the caller's finally block closes it.
             _requestStream = _webrequest.GetRequestStream();
             _requestStream.Write(contentBytes,0,contentBytes.Length);
