@@ -22,9 +22,9 @@ namespace Elnerex.UsageLog.Client.Environment
         {
         }
 
-        public AutomaticSignInInfo(bool automamaticSignIn)
+        public AutomaticSignInInfo(bool automaticSignIn)
         {
-            _automaticSignIn = automamaticSignIn;
+            _automaticSignIn = automaticSignIn;
         }
 
         public bool AutomaticSignIn

@@ -64,8 +64,8 @@ namespace Elnerex.UsageLog.Client.Environment
                             // Sums all local fixed disks, so the values are machine-wide. For
                             // example, 256 GB and 1 TB volumes give about 1.26 TB. A null value
                             // counts as 0.
-                            _total += (ulong) (total != null ? (ulong) total : 0);
-                            _free += (ulong) (free != null ? (ulong) free : 0);
+                            _total += total != null ? (ulong) total : 0;
+                            _free += free != null ? (ulong) free : 0;
                         }
                     }
                 }

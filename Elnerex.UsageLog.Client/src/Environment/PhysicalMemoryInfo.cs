@@ -1,5 +1,6 @@
 using System;
 using System.Management;
+using Elnerex.UsageLog.Common;
 
 namespace Elnerex.UsageLog.Client.Environment
 {
@@ -60,17 +61,17 @@ namespace Elnerex.UsageLog.Client.Environment
                             object free = obj.GetPropertyValue("FreePhysicalMemory");
                             
                             // Summed over every returned instance, normally one per running OS.
-                            _total += (ulong) (total != null ? (ulong) total : 0);
-                            _free += (ulong) (free != null ? (ulong) free : 0);
+                            _total += total != null ? (ulong) total : 0;
+                            _free += free != null ? (ulong) free : 0;
                         }
                     }
                 }
 
                 //multiply by 1024 to get bytes
-                _total *= (ulong) 1024;
+                _total *= Constants.BytesPerKilobyte;
                 // The scaling happens once, after the loop. For example, 8,388,608 KB × 1024 =
                 // 8,589,934,592 bytes, which is 8 GiB.
-                _free *= (ulong) 1024;
+                _free *= Constants.BytesPerKilobyte;
             }
             catch (UnauthorizedAccessException)
             {
