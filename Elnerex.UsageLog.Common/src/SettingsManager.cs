@@ -247,12 +247,12 @@ namespace Elnerex.UsageLog.Common
 
         public int GetFailedAttempts()
         {
-            object keyName = RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.UsageLogFailedAttmeptsValueName);
-            if (keyName != null)
+            object failedAttemptsValue = RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.UsageLogFailedAttmeptsValueName);
+            if (failedAttemptsValue != null)
             {
                 // Parsing through ToString accepts the value whether it is stored as DWord or
                 // QWord.
-                return int.Parse(keyName.ToString());
+                return int.Parse(failedAttemptsValue.ToString());
             }
             else
             {
@@ -268,13 +268,13 @@ namespace Elnerex.UsageLog.Common
         public Boolean GetAllowLogging()
         {
             Boolean sendLogging = false;
-            object value = RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.AllowLoggingValueName);
-            object value1 = RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.BetaLoggingValueName);
-            if (value != null)
+            object allowLoggingValue = RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.AllowLoggingValueName);
+            object betaLoggingValue = RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.BetaLoggingValueName);
+            if (allowLoggingValue != null)
             {
                 // BetaLogging can turn logging on only when AllowLogging exists; a missing
                 // AllowLogging means off whatever BetaLogging says.
-                if ((int.Parse(value.ToString()) == 1) || (value1 != null && int.Parse(value1.ToString()) == 1))
+                if ((int.Parse(allowLoggingValue.ToString()) == 1) || (betaLoggingValue != null && int.Parse(betaLoggingValue.ToString()) == 1))
                 {
                     sendLogging = true;
                 }
@@ -310,11 +310,11 @@ namespace Elnerex.UsageLog.Common
             }
 
             // If no instance reports a user, username is null here and LastIndexOf throws.
-            int sDomainLocation = username.LastIndexOf(@"\");
-            if (sDomainLocation != -1)
+            int domainSeparatorIndex = username.LastIndexOf(@"\");
+            if (domainSeparatorIndex != -1)
             {
                 // Removes the domain prefix, for example "DOMAIN\jdoe" becomes "jdoe".
-                username = username.Substring(sDomainLocation + 1);
+                username = username.Substring(domainSeparatorIndex + 1);
             }
 
             return username;
