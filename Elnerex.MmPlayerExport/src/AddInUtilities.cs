@@ -31,7 +31,7 @@ namespace Elnerex.MmPlayerExport {
         }
 
         [DllImport("credui.dll", CharSet = CharSet.Unicode)]
-        public static extern CredUIReturnCodes CredUIPromptForCredentials(ref CREDUI_INFO creditUR, System.Text.StringBuilder targetName,
+        public static extern CredUIReturnCodes CredUIPromptForCredentials(ref CREDUI_INFO uiInfo, System.Text.StringBuilder targetName,
             IntPtr reserved1, int iError, System.Text.StringBuilder userName, int maxUserName, System.Text.StringBuilder password,
             int maxPassword, [MarshalAs(UnmanagedType.Bool)] ref bool pfSave, CREDUI_FLAGS flags);
     }

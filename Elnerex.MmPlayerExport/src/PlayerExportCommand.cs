@@ -17,7 +17,7 @@ namespace Elnerex.MmPlayerExport {
         private string _fileName;
         private Exception _exception;
         private Elnerex.MindManager.Interop.Document _document;
-        private string _filename;
+        private string _filePath;
         private bool _isSucceeded;
         private bool _openOnComplete;
         private bool _success;
@@ -141,12 +141,12 @@ namespace Elnerex.MmPlayerExport {
             // Takes the three characters after the last dot, assuming a three-letter extension; a
             // name like "map.pdf" yields "pdf". Names shorter than four characters make Substring
             // throw before any request is sent.
-            switch (_filename.Substring(_filename.Length + 1 - 4, 3)) {
+            switch (_filePath.Substring(_filePath.Length + 1 - 4, 3)) {
                 case "swf":
-                    CallWebService(_documentXml, _filename, Elnerex.MmPlayerExport.Utilities.Utils.BuildUri(_infoFromMM[0], Elnerex.MmPlayerExport.Utilities.Format.Xmmap, Elnerex.MmPlayerExport.Utilities.Format.Swf), _key);
+                    CallWebService(_documentXml, _filePath, Elnerex.MmPlayerExport.Utilities.Utils.BuildUri(_infoFromMM[0], Elnerex.MmPlayerExport.Utilities.Format.Xmmap, Elnerex.MmPlayerExport.Utilities.Format.Swf), _key);
                     break;
                 case "pdf":
-                    CallWebService(_documentXml, _filename, Elnerex.MmPlayerExport.Utilities.Utils.BuildUri(_infoFromMM[0], Elnerex.MmPlayerExport.Utilities.Format.Xmmap, Elnerex.MmPlayerExport.Utilities.Format.Pdf), _key);
+                    CallWebService(_documentXml, _filePath, Elnerex.MmPlayerExport.Utilities.Utils.BuildUri(_infoFromMM[0], Elnerex.MmPlayerExport.Utilities.Format.Xmmap, Elnerex.MmPlayerExport.Utilities.Format.Pdf), _key);
                     break;
                 // Any other extension warns the user and is still converted as swf, so the file is
                 // written in swf format under the name that was given.
@@ -154,14 +154,14 @@ namespace Elnerex.MmPlayerExport {
                     System.Windows.Forms.MessageBox.Show(MmPlayerExport.InvalidExtension,
                         MmPlayerExport.DisplayName, System.Windows.Forms.MessageBoxButtons.OK,
                         System.Windows.Forms.MessageBoxIcon.Asterisk);
-                    CallWebService(_documentXml, _filename, Elnerex.MmPlayerExport.Utilities.Utils.BuildUri(_infoFromMM[0], Elnerex.MmPlayerExport.Utilities.Format.Xmmap, Elnerex.MmPlayerExport.Utilities.Format.Swf), _key);
+                    CallWebService(_documentXml, _filePath, Elnerex.MmPlayerExport.Utilities.Utils.BuildUri(_infoFromMM[0], Elnerex.MmPlayerExport.Utilities.Format.Xmmap, Elnerex.MmPlayerExport.Utilities.Format.Swf), _key);
                     break;
             }
 
             // Opening the output happens on the background thread, before the progress dialog is
             // closed.
             if (_openOnComplete)
-                System.Diagnostics.Process.Start(_filename);
+                System.Diagnostics.Process.Start(_filePath);
 
             _isSucceeded = true;
             _success = true;
@@ -181,7 +181,7 @@ namespace Elnerex.MmPlayerExport {
         public void Execute(Elnerex.MindManager.Interop.Document document, string filename, out bool isSucceeded, bool openOnComplete) {
             _document = document;
             _openOnComplete = openOnComplete;
-            _filename = filename;
+            _filePath = filename;
             _exception = null;
             _fileName = System.IO.Path.GetFileName(filename);
             _progressDialog = new ShowProgressDialog(document.Name);
@@ -210,7 +210,7 @@ namespace Elnerex.MmPlayerExport {
                 // output folder is shown in Explorer with the file selected before the error is
                 // passed on.
                 if (_exception.GetType() == typeof(System.ComponentModel.Win32Exception)) {
-                    System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + _filename + "\"");
+                    System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + _filePath + "\"");
                     throw _exception;
                 }
                 else {
@@ -238,13 +238,13 @@ namespace Elnerex.MmPlayerExport {
                         System.Net.WebProxy proxy = null;
                         Uri webServiceUrl = new Uri(uri);
                         System.Net.IWebProxy webProxy = System.Net.WebRequest.DefaultWebProxy;
-                        Uri proxyUridPingUri = webProxy.GetProxy(webServiceUrl);
+                        Uri proxyUri = webProxy.GetProxy(webServiceUrl);
                         // GetProxy returns the target itself when no proxy applies. Only a
                         // different URI means a proxy must be set up.
-                        if (!string.IsNullOrEmpty(proxyUridPingUri.AbsoluteUri) && proxyUridPingUri.AbsoluteUri != webServiceUrl.AbsoluteUri) {
-                            proxy = new System.Net.WebProxy(proxyUridPingUri);
+                        if (!string.IsNullOrEmpty(proxyUri.AbsoluteUri) && proxyUri.AbsoluteUri != webServiceUrl.AbsoluteUri) {
+                            proxy = new System.Net.WebProxy(proxyUri);
                             proxy.UseDefaultCredentials = true;
-                            _proxyServerUrl = proxyUridPingUri.ToString();
+                            _proxyServerUrl = proxyUri.ToString();
                             if (_proxySpecified)
                                 proxy.Credentials = new System.Net.NetworkCredential(_proxyUserName, _proxyPassword);
                         }
@@ -298,7 +298,7 @@ namespace Elnerex.MmPlayerExport {
                 xDocument.LoadXml(pDocumentXml);
 
                 System.Xml.XmlNamespaceManager nsmgr = new System.Xml.XmlNamespaceManager(xDocument.NameTable);
-                GetNamespaceManager(nsmgr);
+                AddNamespaces(nsmgr);
 
                 // Relative links are made absolute unless they contain one of the _acceptedUri
                 // fragments, because the remote service cannot resolve paths relative to the local
@@ -307,14 +307,14 @@ namespace Elnerex.MmPlayerExport {
 
                 foreach (System.Xml.XmlNode xNode in xNodelist) {
                     //only hyper while exporting swf/pdf
-                    bool pUriToString = false;
+                    bool isAcceptedUri = false;
                     foreach (string uri in _acceptedUri) {
                         if (xNode.Attributes["Url"].Value.IndexOf(uri) >= 0) {
-                            pUriToString = true;
+                            isAcceptedUri = true;
                             break;
                         }
                     }
-                    if (!pUriToString) {
+                    if (!isAcceptedUri) {
                         // The application's clipart directory is used as the base for relative
                         // link targets.
                         string path = _application.get_Path(Elnerex.MindManager.Interop.MmDirectory.mmDirectoryClipart);
@@ -329,7 +329,7 @@ namespace Elnerex.MmPlayerExport {
             return xDocument.OuterXml;
         }
 
-        private static void GetNamespaceManager(System.Xml.XmlNamespaceManager nsmgr) {
+        private static void AddNamespaces(System.Xml.XmlNamespaceManager nsmgr) {
             nsmgr.AddNamespace("ap", "http://schemas.elnerex.com/MindManager/Application/2003");
             nsmgr.AddNamespace("cor", "http://schemas.elnerex.com/MindManager/Core/2003");
             nsmgr.AddNamespace("pri", "http://schemas.elnerex.com/MindManager/Primitive/2003");
@@ -385,10 +385,10 @@ namespace Elnerex.MmPlayerExport {
             // If, for some reason the filter was invalid (doesn't contain the Player extension)
             // remove it from the Export list
             for (int i = 1; i <= dialog.Filters.Count; i++) {
-                 string sCheckLegit = (dialog.Filters[i]).Extensions;
+                 string extensions = (dialog.Filters[i]).Extensions;
                  // Kept only if it has a single extension and its description contains the
                  // add-in's filter name.
-                 if (sCheckLegit.IndexOf(";") == -1) {
+                 if (extensions.IndexOf(";") == -1) {
                      if ((dialog.Filters[i]).Description.IndexOf(MmPlayerExport.ExportFilterName) < 0) {
                             dialog.Filters.Delete(i);
                             i--;
@@ -426,13 +426,13 @@ namespace Elnerex.MmPlayerExport {
                 // file with the same name is overwritten.
                 string filePath = GetTempFilePathfromFileName(System.IO.Path.GetFileName(_application.ActiveDocument.Name));
                 filePath = System.IO.Path.ChangeExtension(filePath, sendFormatDialog.SelectedFormat);// As per format selected (PDF or SWF)
-                bool isSucceededvar = false;
+                bool isSucceeded = false;
                 Execute(_application.ActiveDocument,
                         filePath,
-                        out isSucceededvar, false);
+                        out isSucceeded, false);
                 // The e-mail is created only when the export succeeded, so a missing or older
                 // file of the same name is never attached.
-                if (isSucceededvar)
+                if (isSucceeded)
                     Mailer.CreateEmail(filePath);
             }
             ComUtilities.Release(sendFormatDialog);
